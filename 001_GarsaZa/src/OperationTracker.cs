@@ -248,14 +248,14 @@ namespace GarsaZa
                 "Detect package complete: status:{0}, state:{1}, packageId: {2}.",
                 e.Status, e.State, e.PackageId);
 
-            // Only the package with the exact, case-sensitive id "Main" decides Present or Absent.
+            // Only the package with the exact, case-sensitive id "Main" decides Present or NotPresent.
             // All other packages are only logged.
             if (!e.PackageId.Equals("Main", StringComparison.Ordinal))
             {
                 return;
             }
 
-            State = e.State == PackageState.Present ? InstallState.Present : InstallState.Absent;
+            State = e.State == PackageState.Present ? InstallState.Present : InstallState.NotPresent;
 
             // A present Main package is treated as a minor upgrade.
             if (State == InstallState.Present)

@@ -13,7 +13,6 @@ using System.Globalization;
 using System.Windows;
 using System.Threading;
 using GarsaZa.Properties;
-using GarsaZa.Migration;
 
 namespace GarsaZa
 {

@@ -1,0 +1,10 @@
+namespace GarsaZa.Commons
+{
+    public static class StringUtils
+    {
+        public static string Join(string separator, string[] values)
+        {
+            return string.Join(separator, values);
+        }
+    }
+}
