@@ -277,7 +277,18 @@ namespace GarsaZa
                 return;
             }
 
-            // Apply is started from here, so it runs only after planning finishes.
+            // A failed plan is not applied: it ends the operation with an Error result, as a failed
+            // apply does.
+            if (e.Status < 0)
+            {
+                SollenixBootstrap.Instance.BurnUtils.ExitCode = e.Status;
+                State = InstallState.Finishing;
+                OperationResult = OperationResult.Error;
+                InvokeOperationComplete();
+                return;
+            }
+
+            // Apply is started from here, so it runs only after planning succeeds.
             SollenixBootstrap.Instance.BurnUtils.ApplyAction();
         }
 

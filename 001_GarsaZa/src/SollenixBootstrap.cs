@@ -184,8 +184,8 @@ namespace GarsaZa
         }
 
         /// <summary>
-        /// On error the install location is never assigned, so INSTALLPATH keeps whatever value the
-        /// engine already had.
+        /// On error, or when the registry holds no install location, the install location is never
+        /// assigned, so INSTALLPATH keeps whatever value the engine already had.
         /// </summary>
         private void SetDefaultProperties()
         {
@@ -193,6 +193,11 @@ namespace GarsaZa
             {
                 Logger.Message("Set default variables.");
                 var installLocation = GetUninstallRegistryPath();
+                if (string.IsNullOrEmpty(installLocation))
+                {
+                    Logger.Message("Install location not found, keep the default.");
+                    return;
+                }
                 Instance.InstallLocation = installLocation;
                 Logger.Message("Set install location to: {0}.", installLocation);
             }

@@ -60,9 +60,9 @@ namespace JalroNor
                 Console.WriteLine(ex);
             }
 
-            // Keeps the engine running until the exact line "close" is typed; it runs even if
-            // start failed, so stop is always attempted.
-            while (Console.ReadLine() != "close")
+            // Keeps the engine running until the exact line "close" is typed or input ends; it runs
+            // even if start failed, so stop is always attempted.
+            while (Console.ReadLine() is string line && line != "close")
             {
             }
 

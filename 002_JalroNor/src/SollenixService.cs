@@ -43,13 +43,15 @@ namespace JalroNor
                 Logger.Info("Service is stopping.");
 
                 ServiceLocator.Instance.Stop();
-                // Set only runs if Stop did not throw; on failure the worker thread stays blocked
-                // and its final log line is never written.
-                m_ServiceStopEvent.Set();
             }
             catch (Exception e)
             {
                 Logger.Warn("Error on service stop: {0}.", e.FormatException());
+            }
+            finally
+            {
+                // Set even when Stop throws, so the worker thread always ends.
+                m_ServiceStopEvent.Set();
             }
         }
 

@@ -167,10 +167,9 @@ namespace GarsaZa.ViewModels
                             return;
                         }
 
-                        // The parent folder's name is checked, not the picked folder's own name.
-                        // "C:\Apps\Sollenix\bin" is kept as is, while "D:\Tools" becomes
+                        // A folder already named Sollenix is kept as is, while "D:\Tools" becomes
                         // "D:\Tools\Sollenix".
-                        var directory = Path.GetFileName(Path.GetDirectoryName(path));
+                        var directory = Path.GetFileName(path);
                         SollenixBootstrap.Instance.Logger.Message("Directory = {0}", directory);
                         if (!string.Equals(directory, "Sollenix", StringComparison.InvariantCultureIgnoreCase))
                         {
