@@ -195,7 +195,6 @@ namespace GarsaZa
                 var installLocation = GetUninstallRegistryPath();
                 if (string.IsNullOrEmpty(installLocation))
                 {
-                    Logger.Message("Install location not found, keep the default.");
                     return;
                 }
                 Instance.InstallLocation = installLocation;
