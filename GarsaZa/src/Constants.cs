@@ -19,12 +19,12 @@ namespace GarsaZa {
         /// The path includes the hive name, which is the full-key form that Registry.GetValue
         /// expects.
         /// </summary>
-        public const string REGISRTY_AID_PATH = @"HKEY_LOCAL_MACHINE\SOFTWARE\Sollenix";
+        public const string REGISTRY_AID_PATH = @"HKEY_LOCAL_MACHINE\SOFTWARE\Sollenix";
         public const string REGISTRY_AID_KEY = "AffiliateId";
         public const string APPLICATION_INSTALLED_FLAG = "installed";
         public const string APPLICATION_NAME = "Sollenix";
         public const string EXECUTABLE_NAME = "Sollenix.exe";
-        public const string MESSGAGE_BOX_CAPTION = "Sollenix";
+        public const string MESSAGE_BOX_CAPTION = "Sollenix";
         public const string WIX_BUNDLE_ORIGINAL_SOURCE = "WixBundleOriginalSource";
         public const string WIX_BUNDLE_VERSION = "WixBundleVersion";
     }

@@ -40,14 +40,14 @@ namespace GarsaZa
 
         public bool IsMinorUpgrade { get; private set; }
 
-        public bool IsRegistred { get; set; }
+        public bool IsRegistered { get; set; }
 
         /// <summary>
         /// Read fresh from the bundle configuration on every access.
         /// </summary>
         public bool IsInstallation => SollenixBootstrap.Instance.Configuration.LaunchAction == LaunchAction.Install;
 
-        public bool IsRelativeBundleDetect { get; set; }
+        public bool IsRelatedBundleDetect { get; set; }
 
         public int Progress
         {
@@ -194,15 +194,15 @@ namespace GarsaZa
                 e.ProductCode, e.RelationType,
                 e.Version, e.PerMachine, e.Operation, e.Result);
 
-            var bundleVeriosn = SollenixBootstrap.Instance.Engine.VersionVariables["WixBundleVersion"];
+            var bundleVersion = SollenixBootstrap.Instance.Engine.VersionVariables["WixBundleVersion"];
 
             // This is set for any related bundle, before the version check.
-            IsRelativeBundleDetect = true;
+            IsRelatedBundleDetect = true;
 
             SollenixBootstrap.Instance.Logger.Message("Check is current bundle, with version {0} already installed.",
-                bundleVeriosn);
+                bundleVersion);
 
-            if (e.Version != bundleVeriosn)
+            if (e.Version != bundleVersion)
             {
                 SollenixBootstrap.Instance.Logger.Message("Current bundle not installed.");
                 return;
@@ -413,15 +413,15 @@ namespace GarsaZa
         {
             // Values above 100 have 100 subtracted, so 130 is shown as 30. Progress only moves
             // forward: a reading of 30 after 45 is ignored.
-            var i = args.OverallPercentage;
-            if (i > 100)
+            var percentage = args.OverallPercentage;
+            if (percentage > 100)
             {
-                i = i - 100;
+                percentage = percentage - 100;
             }
 
-            if (m_Progress < i)
+            if (m_Progress < percentage)
             {
-                Progress = i;
+                Progress = percentage;
             }
         }
         #endregion

@@ -19,7 +19,7 @@ namespace GarsaZa
     public class SollenixBootstrap : BootstrapperApplication
     {
         private const string NGEN_SERVICE_SEARCH_PATTERN = "clr_optimization";
-        private const string REGISRTY_UNINSTALL_PATH = "HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\";
+        private const string REGISTRY_UNINSTALL_PATH = "HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\";
         private const string INSTALL_LOCATION = "InstallLocation";
 
         private static string m_InstallLocation;
@@ -180,7 +180,7 @@ namespace GarsaZa
 
             // Receives the command-line AID if one was given, otherwise the value already in the
             // Burn variable.
-            UpgradRegistry(currentAid);
+            UpgradeRegistry(currentAid);
         }
 
         /// <summary>
@@ -298,7 +298,7 @@ namespace GarsaZa
         /// Writes only during installation and only for a non-empty id. An uninstall leaves the
         /// stored AffiliateId as it is.
         /// </summary>
-        private void UpgradRegistry(string affId)
+        private void UpgradeRegistry(string affId)
         {
             try
             {
@@ -327,7 +327,7 @@ namespace GarsaZa
         private string GetUninstallRegistryPath()
         {
             const string uninstallkey = @"{685F6AB3-7C61-42D1-AE5B-3864E48D1035}";
-            var path = REGISRTY_UNINSTALL_PATH + uninstallkey;
+            var path = REGISTRY_UNINSTALL_PATH + uninstallkey;
             Logger.Message("Try to find install location in {0}.", path);
             var result = RegistryUtils.GetValue<string>(path, INSTALL_LOCATION, string.Empty);
             return result;
@@ -370,7 +370,7 @@ namespace GarsaZa
             try
             {
                 Logger.Message("Send analytics callback.");
-                if (OperationTracker.IsRelativeBundleDetect || StartupFlags.Upgrade)
+                if (OperationTracker.IsRelatedBundleDetect || StartupFlags.Upgrade)
                 {
                     Logger.Message("This is upgrade operation, ignore callback.");
                     return;
@@ -385,7 +385,7 @@ namespace GarsaZa
                 var analyticsOp = GetAnalyticsOperation(); 
                     
                 var analyticString = AnalyticsUtils.ComposeAnalyticsCallbackData(
-                    aid, analyticsOp, OperationTracker.OperationResult, OperationTracker.IsRegistred, additionalData);
+                    aid, analyticsOp, OperationTracker.OperationResult, OperationTracker.IsRegistered, additionalData);
 
                 
                 if (String.IsNullOrEmpty(analyticString))

@@ -25,7 +25,7 @@ namespace GarsaZa.ViewModels
         /// <summary>
         /// Each slide is shown for 10 000 ms, that is 10 s.
         /// </summary>
-        private const int SLIDE_SHOW_PERIOD_MILLISWCCONDS = 10000;
+        private const int SLIDE_SHOW_PERIOD_MILLISECONDS = 10000;
 
         private int m_CurrentStep;
 
@@ -113,7 +113,7 @@ namespace GarsaZa.ViewModels
 
             // Ticks run on the dispatcher of the thread that builds this model.
             this.m_UpdatePropertyTimer = new DispatcherTimer(
-                TimeSpan.FromMilliseconds(SLIDE_SHOW_PERIOD_MILLISWCCONDS), 
+                TimeSpan.FromMilliseconds(SLIDE_SHOW_PERIOD_MILLISECONDS), 
                 DispatcherPriority.Background, 
                 this.ChangeSlide, 
                 Dispatcher.CurrentDispatcher);

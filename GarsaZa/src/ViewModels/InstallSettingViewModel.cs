@@ -91,7 +91,7 @@ namespace GarsaZa.ViewModels
   
         #endregion
 
-        #region Public metohds
+        #region Public methods
 
         public override void OnShowView()
         {

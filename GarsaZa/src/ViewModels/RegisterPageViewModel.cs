@@ -109,7 +109,7 @@ namespace GarsaZa.ViewModels
             }
 
             // Set before sending, so it stays true even if the request fails.
-            SollenixBootstrap.Instance.OperationTracker.IsRegistred = true;
+            SollenixBootstrap.Instance.OperationTracker.IsRegistered = true;
 
             SollenixBootstrap.Instance.Logger.Message("Send register request to back-end.");
 

@@ -26,9 +26,9 @@ namespace GarsaZa.Views
         {
             var ms = new MemoryStream();
             // The licence resource is RTF bytes; TextRange.Load needs a stream.
-            var rf = Properties.Resources.license;
+            var license = Properties.Resources.license;
             var range = new TextRange(LicensePresenter.Document.ContentStart, LicensePresenter.Document.ContentEnd);
-            ms.Write(rf, 0, rf.Length);
+            ms.Write(license, 0, license.Length);
             // Rewind first, or Load starts at the end and reads nothing.
             ms.Seek(0, SeekOrigin.Begin);
             // The range spans the whole document, so any content is replaced.
