@@ -194,7 +194,7 @@ namespace GarsaZa
                 e.ProductCode, e.RelationType,
                 e.Version, e.PerMachine, e.Operation, e.Result);
 
-            var bundleVersion = SollenixBootstrap.Instance.Engine.VersionVariables["WixBundleVersion"];
+            var bundleVersion = SollenixBootstrap.Instance.Engine.VersionVariables[Constants.WIX_BUNDLE_VERSION];
 
             // This is set for any related bundle, before the version check.
             IsRelatedBundleDetect = true;
@@ -250,7 +250,7 @@ namespace GarsaZa
 
             // Only the package with the exact, case-sensitive id "Main" decides Present or NotPresent.
             // All other packages are only logged.
-            if (!e.PackageId.Equals("Main", StringComparison.Ordinal))
+            if (!e.PackageId.Equals(Constants.SOLLENIX_PACKAGE, StringComparison.Ordinal))
             {
                 return;
             }

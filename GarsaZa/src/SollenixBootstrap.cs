@@ -111,7 +111,7 @@ namespace GarsaZa
         {
             try
             {
-                var currentAid = BurnUtils.GetStringBurnVariable("AID");
+                var currentAid = BurnUtils.GetStringBurnVariable(Constants.AID_VARIABLE);
                 var numericAid = int.Parse(currentAid);
                 if (numericAid == 1000001)
                 {
@@ -158,8 +158,8 @@ namespace GarsaZa
         private void SetAffiliateFromArgs(string[] args)
         {
             Logger.Message("Set affiliate params.");
-            var currentAid = BurnUtils.GetStringBurnVariable("AID");
-            var currentCid = BurnUtils.GetStringBurnVariable("CID");
+            var currentAid = BurnUtils.GetStringBurnVariable(Constants.AID_VARIABLE);
+            var currentCid = BurnUtils.GetStringBurnVariable(Constants.CID_VARIABLE);
             Logger.Message("Current AID is: {0}, Current CID is: {1}.", currentAid, currentCid);
             foreach (var argument in args)
             {
@@ -167,14 +167,14 @@ namespace GarsaZa
                 {
                     var splitted = argument.Split('=');
                     currentAid = splitted[1];
-                    BurnUtils.SetBurnStringVariable("AID", currentAid);
+                    BurnUtils.SetBurnStringVariable(Constants.AID_VARIABLE, currentAid);
                 }
 
                 if (argument.StartsWith("CID="))
                 {
                     var splitted = argument.Split('=');
                     currentCid = splitted[1];
-                    BurnUtils.SetBurnStringVariable("CID", currentCid);
+                    BurnUtils.SetBurnStringVariable(Constants.CID_VARIABLE, currentCid);
                 }
             }
 
@@ -260,7 +260,7 @@ namespace GarsaZa
             set 
             {
                 m_InstallLocation = value;
-                m_Instance.BurnUtils.SetBurnStringVariable("INSTALLPATH", value);
+                m_Instance.BurnUtils.SetBurnStringVariable(Constants.INSTALLLOCATION, value);
             }
         }
 
@@ -311,7 +311,7 @@ namespace GarsaZa
                         return;
                     }
                     Instance.Logger.Message("Set affid variable to: {0}.", affId);
-                    RegistryUtils.SetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Sollenix", "AffiliateId", affId);
+                    RegistryUtils.SetValue(Constants.REGISTRY_AID_PATH, Constants.REGISTRY_AID_KEY, affId);
                 }
             }
             catch (Exception ex)
@@ -326,8 +326,7 @@ namespace GarsaZa
 
         private string GetUninstallRegistryPath()
         {
-            const string uninstallkey = @"{685F6AB3-7C61-42D1-AE5B-3864E48D1035}";
-            var path = REGISTRY_UNINSTALL_PATH + uninstallkey;
+            var path = REGISTRY_UNINSTALL_PATH + Constants.MSI_PRODUCT_CODE;
             Logger.Message("Try to find install location in {0}.", path);
             var result = RegistryUtils.GetValue<string>(path, INSTALL_LOCATION, string.Empty);
             return result;
@@ -335,9 +334,8 @@ namespace GarsaZa
 
         private string GetAidFromRegistry()
         {
-            var sollenixRegistryPath = @"HKEY_LOCAL_MACHINE\SOFTWARE\Sollenix";
-            Logger.Message("Try to find aid in {0}.", sollenixRegistryPath);
-            var result = RegistryUtils.GetValue<string>(sollenixRegistryPath, "AffiliateId", String.Empty);
+            Logger.Message("Try to find aid in {0}.", Constants.REGISTRY_AID_PATH);
+            var result = RegistryUtils.GetValue<string>(Constants.REGISTRY_AID_PATH, Constants.REGISTRY_AID_KEY, String.Empty);
             Logger.Message("Aid form registry is: {0}.", result);
             return result;
         }
@@ -379,7 +377,7 @@ namespace GarsaZa
                 var aid = GetAidFromRegistry();
                 if (string.IsNullOrEmpty(aid))
                 {
-                    aid = BurnUtils.GetStringBurnVariable("AID");
+                    aid = BurnUtils.GetStringBurnVariable(Constants.AID_VARIABLE);
                 }
                 var additionalData = GetAdditionalData();
                 var analyticsOp = GetAnalyticsOperation(); 

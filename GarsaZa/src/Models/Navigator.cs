@@ -94,7 +94,7 @@ namespace GarsaZa.Models
         private void CancelInstall()
         {
             SollenixBootstrap.Instance.Logger.Message("Show cancel installation message box.");
-            var result = MessageBox.Show(Resources.CloseApplicationMessageBoxText, "Sollenix", MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
+            var result = MessageBox.Show(Resources.CloseApplicationMessageBoxText, Constants.MESSAGE_BOX_CAPTION, MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
             SollenixBootstrap.Instance.Logger.Message("User choice is: {0}.", result);
             if (result != MessageBoxResult.Yes)
             {

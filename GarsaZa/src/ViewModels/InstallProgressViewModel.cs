@@ -161,7 +161,7 @@ namespace GarsaZa.ViewModels
             try
             {
                 SollenixBootstrap.Instance.Logger.Message("Set installation variables");
-                SollenixBootstrap.Instance.BurnUtils.SetBurnStringVariable("NORUN", "YES");
+                SollenixBootstrap.Instance.BurnUtils.SetBurnStringVariable(Constants.NO_RUN, Constants.YES_VALUE);
                 SollenixBootstrap.Instance.Logger.Message("Success.");
             }
             catch (Exception ex)

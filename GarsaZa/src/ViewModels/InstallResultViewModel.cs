@@ -201,7 +201,7 @@ namespace GarsaZa.ViewModels
             {
                 SollenixBootstrap.Instance.Logger.Message("Run program on exit.");
                 var installDir = SollenixBootstrap.Instance.InstallLocation;
-                var programPath = Path.Combine(installDir, "Sollenix.exe");
+                var programPath = Path.Combine(installDir, Constants.EXECUTABLE_NAME);
 
                 SollenixBootstrap.Instance.Logger.Message("Program path is: {0}.", programPath);
 
@@ -220,14 +220,14 @@ namespace GarsaZa.ViewModels
             {
                 SollenixBootstrap.Instance.Logger.Message("Add to autostart.");
                 var installDir = SollenixBootstrap.Instance.InstallLocation;
-                var programPath = Path.Combine(installDir, "Sollenix.exe");
+                var programPath = Path.Combine(installDir, Constants.EXECUTABLE_NAME);
 
                 // The entry is named Sollenix and points at the exe in the install location.
-                WindowsTools.AddToAutostart(programPath, "Sollenix");
+                WindowsTools.AddToAutostart(programPath, Constants.APPLICATION_NAME);
 
                 SollenixBootstrap.Instance.Logger.Message(
                     "Program {0} with path {1} added.",
-                    "Sollenix.exe",
+                    Constants.EXECUTABLE_NAME,
                     programPath);
             }
             catch (Exception ex)
@@ -241,7 +241,7 @@ namespace GarsaZa.ViewModels
             try
             {
                 // An empty marker file in the temp folder records a successful install.
-                var flagPath = Path.Combine(Path.GetTempPath(), "installed");
+                var flagPath = Path.Combine(Path.GetTempPath(), Constants.APPLICATION_INSTALLED_FLAG);
                 FileUtils.Touch(flagPath);
             }
             catch (Exception ex)
@@ -267,7 +267,7 @@ namespace GarsaZa.ViewModels
             try
             {
                 // Listens for a "close" request from another process.
-                CommunicationUtils.OpenPipeServer("GarsaZa", PipeConnected, 100);
+                CommunicationUtils.OpenPipeServer(Constants.GARSAZA_PIPE_NAME, PipeConnected, 100);
             }
             catch (Exception ex)
             {
@@ -307,7 +307,7 @@ namespace GarsaZa.ViewModels
 
                 switch (message)
                 {
-                    case "close":
+                    case Constants.GARSAZA_CLOSE_COMMAND:
                         SollenixBootstrap.Instance.Logger.Message("invoke Finish installation.");
                         FinishInstallation();
                         break;

@@ -100,7 +100,7 @@ namespace GarsaZa.ViewModels
             var toInstall = SollenixBootstrap.Instance.InstallLocation;
             // Keeps a location already set on the bootstrapper. Otherwise it defaults to an
             // "Sollenix" folder under Program Files.
-            this.InstallLocation = string.IsNullOrEmpty(toInstall) ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), "Sollenix") : toInstall;
+            this.InstallLocation = string.IsNullOrEmpty(toInstall) ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), Constants.APPLICATION_NAME) : toInstall;
             // Quiet runs skip the page and apply the defaults set in the constructor.
             if (StartupFlags.Quiet)
             {
@@ -171,9 +171,9 @@ namespace GarsaZa.ViewModels
                         // "D:\Tools\Sollenix".
                         var directory = Path.GetFileName(path);
                         SollenixBootstrap.Instance.Logger.Message("Directory = {0}", directory);
-                        if (!string.Equals(directory, "Sollenix", StringComparison.InvariantCultureIgnoreCase))
+                        if (!string.Equals(directory, Constants.APPLICATION_NAME, StringComparison.InvariantCultureIgnoreCase))
                         {
-                            path = Path.Combine(path, "Sollenix");
+                            path = Path.Combine(path, Constants.APPLICATION_NAME);
                             // Keeps the stored path free of a trailing backslash.
                             if (path.EndsWith(@"\"))
                             {

@@ -53,7 +53,7 @@ namespace GarsaZa.ViewModels
                 this.m_RemoveSettings = value;
                 SollenixBootstrap.Instance.Logger.Message("Set delete settings to: {0}.", value);
                 // Every change is written straight to the Burn variable as "YES" or "NO".
-                SollenixBootstrap.Instance.BurnUtils.SetBurnStringVariable("REMOVE_SETTINGS", value ? "YES" : "NO");
+                SollenixBootstrap.Instance.BurnUtils.SetBurnStringVariable(Constants.REMOVE_SETTINGS, value ? Constants.YES_VALUE : Constants.NO_VALUE);
             }
         }
 
