@@ -328,8 +328,7 @@ namespace GarsaZa
         {
             var path = REGISTRY_UNINSTALL_PATH + Constants.MSI_PRODUCT_CODE;
             Logger.Message("Try to find install location in {0}.", path);
-            var result = RegistryUtils.GetValue<string>(path, INSTALL_LOCATION, string.Empty);
-            return result;
+            return RegistryUtils.GetValue<string>(path, INSTALL_LOCATION, string.Empty);
         }
 
         private string GetAidFromRegistry()

@@ -86,7 +86,7 @@ namespace JalroNor
             Logger.Location = Locations.ServiceLogDirectory;
             Logger.AutoFlush = true;
             Logger.Level = System.Diagnostics.TraceLevel.Verbose;
-            if (StartupFlags.DebugMode == true)
+            if (StartupFlags.DebugMode)
             {
                 Logger.MaxSize = 104857600; //100 MB
             }

@@ -12,7 +12,7 @@ namespace GarsaZa.Formatters
 	{
 		public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
 		{
-			return (value != null) ? true : false;
+			return value != null;
 		}
 
 		public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

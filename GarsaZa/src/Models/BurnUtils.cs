@@ -41,8 +41,7 @@ namespace GarsaZa.Models
         /// </summary>
         public void ApplyAction()
         {
-            var xHandler = WindowUtils.GetWindowHandle();
-            BootstrapperApplication.Engine.Apply(xHandler);
+            BootstrapperApplication.Engine.Apply(WindowUtils.GetWindowHandle());
         }
     }
 }

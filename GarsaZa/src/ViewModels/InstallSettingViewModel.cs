@@ -84,8 +84,7 @@ namespace GarsaZa.ViewModels
             get
             {
                 // Any running Firefox process counts, whatever its version.
-                var isFirefox = HelpMethods.GetProcessByName(FIREFOX_PROCESS_NAME) != null;
-                return isFirefox;
+                return HelpMethods.GetProcessByName(FIREFOX_PROCESS_NAME) != null;
             }
         }
   

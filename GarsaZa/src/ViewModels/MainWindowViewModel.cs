@@ -22,8 +22,7 @@ namespace GarsaZa.ViewModels
         public MainWindowViewModel(Navigator navigator)
         {
             m_Navigator = navigator;
-            var steps = CreateCurrentOperationSteps();
-            m_Navigator.Steps = steps;
+            m_Navigator.Steps = CreateCurrentOperationSteps();
         }
 
         #endregion
